@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace AgentConfig
 {
-    public class FormHelp : Form
+    public partial class FormHelp : Form
     {
         private System.ComponentModel.IContainer components;
         private RichTextBox RichTextBoxTitle;

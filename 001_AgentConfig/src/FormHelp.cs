@@ -8,26 +8,6 @@ namespace AgentConfig
     public partial class FormHelp : Form
     {
 
-        /// <summary>
-        /// Read-only help window; callers fill it through AppendCaption and AppendNormal before
-        /// showing it.
-        /// </summary>
-        public FormHelp()
-        {
-            InitializeComponent();
-            textBoxHelpPrimary.ReadOnly = true;
-        }
-
-        public void AppendCaption(string text)
-        {
-            textBoxHelpPrimary.AppendText(text + Environment.NewLine);
-        }
-
-        public void AppendNormal(string text)
-        {
-            textBoxHelpPrimary.AppendText(text + Environment.NewLine);
-        }
-
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             if (keyData == (Keys.Alt | Keys.F4))
