@@ -931,9 +931,8 @@ namespace AgentConfig
         {
             try
             {
-                // The result of Regex.Replace is discarded, so value is parsed unchanged. A string
-                // like "100MB" fails Decimal.Parse and returns min.
-                Regex.Replace(value, @"[^0-9]", "");  // not sure why this code is here since nothing is done with results.
+                // Non-digits are stripped first, so a string like "100MB" parses as 100.
+                value = Regex.Replace(value, @"[^0-9]", "");
                 // Decimal.Parse uses the current culture, so separators depend on the user's
                 // locale.
                 decimal thisConvertedValue = Decimal.Parse(value);
@@ -976,9 +975,8 @@ namespace AgentConfig
                 doc.XmlResolver = null;
                 doc.Load(cacheFolder + "\\log4cxx.xml");
                 logSize = ConfigActions.GetParamValue(ref doc, "MaxFileSize");
-                // The result is discarded, so logSize keeps any "MB" suffix from the file, e.g.
-                // "100MB".
-                Regex.Replace(logSize, @"[^0-9]", "");
+                // Drops the "MB" suffix from the file, e.g. "100MB" gives "100".
+                logSize = Regex.Replace(logSize, @"[^0-9]", "");
                 maxLogs = ConfigActions.GetParamValue(ref doc, "MaxBackupIndex");
                 logLevel = ConfigActions.GetLogLevel(ref doc);
                 return true;
