@@ -21,7 +21,7 @@ namespace Tests
 
         public static string NewFolder()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "test-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Environment.GetEnvironmentVariable("TEMP"), "test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
         }
@@ -51,10 +51,11 @@ namespace Tests
             }
         }
 
-        public static string Run(string file, string arguments)
+        public static string Run(string folder, string file, string arguments)
         {
             ProcessStartInfo info = new ProcessStartInfo(file, arguments)
             {
+                WorkingDirectory = folder,
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
