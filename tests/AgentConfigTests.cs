@@ -62,6 +62,30 @@ namespace Tests
             return ConfigActions.RunAndVerify("sc.exe", "query driveclient", "4  RUNNING", line => { });
         }
 
+        /// <summary>
+        /// Presses a key that opens a modal dialog, reads the dialog once it shows and closes it.
+        /// </summary>
+        static string PressForDialog(Window window, Keys keys, Func<Form, string> read)
+        {
+            string shown = null;
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form != window && form.Visible);
+                    if (dialog != null)
+                    {
+                        timer.Stop();
+                        shown = read(dialog);
+                        dialog.Close();
+                    }
+                };
+                timer.Start();
+                Assert.True(window.Press(keys));
+            }
+            return shown;
+        }
+
         [Theory]
         [InlineData(0, "Hot Keys", "Ctrl-S saves the configuration settings.")]
         [InlineData(1, "Cache Target Location", "Ctrl-M moves the cache resources")]
@@ -69,29 +93,29 @@ namespace Tests
         public void HelpKeyShowsTheVisibleTabsHelpAndCtrlXExits(int tab, string caption, string hotKey)
         {
             SeedAgentRegistry();
-            string shown = null;
             using (Window window = new Window())
-            using (Timer timer = new Timer { Interval = 100 })
             {
                 window.Show();
                 window.Get<TabControl>("TabControlMain").SelectedIndex = tab;
-                timer.Tick += (sender, e) =>
-                {
-                    FormHelp help = Application.OpenForms.OfType<FormHelp>().FirstOrDefault();
-                    if (help != null)
-                    {
-                        timer.Stop();
-                        shown = help.Controls["RichTextBoxDetail"].Text;
-                        help.Close();
-                    }
-                };
-                timer.Start();
-                Assert.True(window.Press(Keys.F1));
+                string shown = PressForDialog(window, Keys.F1, help => help.Controls["RichTextBoxDetail"].Text);
                 Assert.Contains(caption, shown);
                 Assert.Contains(hotKey, shown);
                 Assert.True(window.Press(Keys.Control | Keys.X));
                 Assert.True(window.IsDisposed);
             }
+        }
+
+        [Fact]
+        public void SaveWithoutALogConfigShowsAMessageAndKeepsTheSwitches()
+        {
+            SeedAgentRegistry("CacheFolder", NewFolder());
+            using (Window window = new Window())
+            {
+                window.Show();
+                window.Get<CheckBox>("CheckBoxVssDisable").Checked = true;
+                Assert.Equal(window.Text, PressForDialog(window, Keys.Control | Keys.S, message => message.Text));
+            }
+            Assert.Equal("true", AgentValue("VssDisabled"));
         }
 
         [Fact]
@@ -238,15 +262,6 @@ namespace Tests
             Assert.Equal("", ConfigActions.GetParamValue(ref doc, "MaxBackupIndex"));
             Assert.Equal("", ConfigActions.GetLogLevel(ref doc));
             Assert.False(ConfigActions.SetLogLevel(ref doc, "WARN"));
-        }
-
-        [Fact]
-        public void LogSettingsWithoutAConfigFile()
-        {
-            SeedAgentRegistry("CacheFolder", NewFolder());
-            string level = "", size = "", logs = "";
-            Assert.False(ConfigActions.GetLogSettings(ref level, ref size, ref logs));
-            Assert.ThrowsAny<IOException>(() => ConfigActions.SaveLogSettings("INFO", "10", "2"));
         }
 
         [Fact]
