@@ -67,9 +67,10 @@ namespace AgentConfig
         /// </summary>
         private void LoadFolders()
         {
+            string databaseFolder = DatabaseFolder();
             TextBoxCacheSource.Text = CacheFolder();
-            TextBoxDatabaseSource.Text = DatabaseFolder().Length > 0 ? DatabaseFolder() : CacheFolder();
-            CheckBoxDefaultDatabase.Checked = DatabaseFolder().Length == 0;
+            TextBoxDatabaseSource.Text = databaseFolder.Length > 0 ? databaseFolder : TextBoxCacheSource.Text;
+            CheckBoxDefaultDatabase.Checked = databaseFolder.Length == 0;
             DefaultDatabaseChanged(null, EventArgs.Empty);
         }
 
