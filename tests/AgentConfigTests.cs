@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using AgentConfig;
@@ -97,9 +98,16 @@ namespace Tests
             {
                 window.Show();
                 window.Get<TabControl>("TabControlMain").SelectedIndex = tab;
-                string shown = PressForDialog(window, Keys.F1, help => help.Controls["RichTextBoxDetail"].Text);
+                Assert.True(window.Press(Keys.F1));
+                FormHelp help = Application.OpenForms.OfType<FormHelp>().Single();
+                string shown = help.Controls["RichTextBoxDetail"].Text;
                 Assert.Contains(caption, shown);
                 Assert.Contains(hotKey, shown);
+                // Closes the help as a user does, by its own Escape key.
+                object[] escape = { new Message(), Keys.Escape };
+                Assert.True((bool)typeof(FormHelp).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(help, escape));
+                Assert.True(help.IsDisposed);
+                Assert.True(window.ContainsFocus);
                 Assert.True(window.Press(Keys.Control | Keys.X));
                 Assert.True(window.IsDisposed);
             }

@@ -192,8 +192,10 @@ namespace AgentConfig
             {
                 ConfigActions.GeneralTabHelp(ref help);
             }
-            help.ShowDialog(this);
-            help.Dispose();
+            // Modeless, so that the help's own Escape and Alt-F4 can close it; once it is gone the
+            // keyboard comes back here (Mono, unlike Windows, leaves it with no window).
+            help.Disposed += (sender, e) => Focus();
+            help.Show(this);
         }
 
         /// <summary>
