@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using AgentConfig;
@@ -232,6 +233,51 @@ namespace Tests
             Assert.Equal("database", File.ReadAllText(Path.Combine(cache, DbFile)));
         }
 
+        [Fact]
+        public void DatabaseMoveKeepsADatabaseThatCouldNotBeCopied()
+        {
+            string cache = MakeCache();
+            SeedAgentRegistry("CacheFolder", cache);
+            using (Window window = new Window())
+            using (File.Open(Path.Combine(cache, DbFile), FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                window.Get<TabControl>("TabControlMain").SelectedIndex = 2;
+                window.Get<CheckBox>("CheckBoxDefaultDatabase").Checked = false;
+                window.Get<TextBox>("TextBoxDatabaseTarget").Text = NewFolder();
+                Assert.True(window.Press(Keys.Control | Keys.M));
+            }
+            Assert.Equal("database", File.ReadAllText(Path.Combine(cache, DbFile)));
+            Assert.Null(AgentValue("DatabaseFolder"));
+        }
+
+        [Fact]
+        public void CacheMoveWhileTheAgentWillNotStopMovesNothing()
+        {
+            string cache = MakeCache();
+            SeedAgentRegistry("CacheFolder", cache);
+            string tools = NewFolder();
+            File.WriteAllText(Path.Combine(tools, "sc.exe"), "#!/bin/sh\n[ \"$1\" = stop ] && exit 1\necho \"STATE : 4  RUNNING\"\n");
+            Run(tools, "chmod", "+x sc.exe");
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", tools + ":" + path);
+            try
+            {
+                using (Window window = new Window())
+                {
+                    window.Get<TabControl>("TabControlMain").SelectedIndex = 1;
+                    window.Get<TextBox>("TextBoxCacheTarget").Text = NewFolder();
+                    Assert.True(window.Press(Keys.Control | Keys.M));
+                    Assert.Contains("driveclient did not stop", window.Get<TextBox>("TextBoxCacheLog").Text);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+            Assert.True(File.Exists(Path.Combine(cache, "bootstrap.json")));
+            Assert.Equal(cache, AgentValue("CacheFolder"));
+        }
+
         [Theory]
         [InlineData("true", true)]
         [InlineData("T", true)]
@@ -283,10 +329,14 @@ namespace Tests
         }
 
         [Fact]
-        public void RunCommandReportsFailures()
+        public async Task RunCommandReadsLongOutputAndReportsFailures()
         {
             string err = "", std = "";
             string log = "";
+            Task<bool> longOutput = Task.Run(() => ConfigActions.RunCommand("sh", "-c \"head -c 70000 /dev/zero\"", true, ref err, ref std, line => { }));
+            Assert.Same(longOutput, await Task.WhenAny(longOutput, Task.Delay(30000)));
+            Assert.True(await longOutput);
+            Assert.Equal(70000, std.Length);
             Assert.False(ConfigActions.RunCommand("sh", "-c \"exit 3\"", true, ref err, ref std, line => log += line + "\n"));
             Assert.Contains("EXIT CODE: 3", log);
             Assert.False(ConfigActions.RunCommand("no-such-command.exe", "", true, ref err, ref std, line => log += line + "\n"));

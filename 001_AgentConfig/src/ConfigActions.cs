@@ -5,6 +5,7 @@ using System.Xml;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 /// <summary>
 /// Helper functions used by the Agent Config tool.
 /// </summary>
@@ -390,9 +391,12 @@ namespace AgentConfig
                 foreach (FileInfo fileInfo in sourceFileInfo)
                 {
                     callback("moving " + fileInfo.Name + " from " + fromFolder + " to " + toFolder);
-                    // MoveSingleFile catches its own errors, so one failed file does not stop the
-                    // rest and does not make this method return false.
-                    MoveSingleFile(fromFolder, toFolder, fileInfo.Name, callback);
+                    // MoveSingleFile catches its own errors and returns false; a file that was not
+                    // moved stops the copy with an exception, so that its source is kept.
+                    if (!MoveSingleFile(fromFolder, toFolder, fileInfo.Name, callback))
+                    {
+                        throw new Exception("could not move " + fileInfo.Name + "; aborting!");
+                    }
                 }
 
                 callback("Finished folder copy: " + toFolder);
@@ -452,9 +456,9 @@ namespace AgentConfig
                         String toFolder = toBaseFolder + "\\" + diBaseFolder.Name + "\\" + zFolder.Name + "\\backup";
                         String fromFolder = zFolder.FullName + "\\backup";
                         Logger("copying z_DO_NOT_DELETE folder: " + fromFolder);
-                        // CopyDbFiles throws on a missing backup folder or too little space. That
-                        // exception skips the rest of the loop, including deleting the source
-                        // trees, and lands in the outer catch.
+                        // CopyDbFiles throws on a missing backup folder, too little space or a file
+                        // that it could not move. That exception skips the rest of the loop,
+                        // including deleting the source trees, and lands in the outer catch.
                         if (ConfigActions.CopyDbFiles(fromFolder, toFolder, callback))
                         {
                             Logger("copied " + fromFolder);
@@ -529,7 +533,8 @@ namespace AgentConfig
         /// <param name="toFolder">The folder to move to.</param>
         /// <param name="name">The filename to move.</param>
         /// <param name="callback">Callback to record messages for other purposes. Not used for exception messages.</param>
-        public static void MoveSingleFile(string fromFolder, string toFolder, string name, Action<string> callback)
+        /// <returns>FALSE if the copy or the delete failed.</returns>
+        public static bool MoveSingleFile(string fromFolder, string toFolder, string name, Action<string> callback)
         {
             // Copies the file with overwrite, then deletes the source, instead of using File.Move,
             // so an existing target file is replaced. If the delete fails, a copy remains in both
@@ -558,7 +563,9 @@ namespace AgentConfig
             {
                 callback("EXCEPTION: " + errval);
                 callback("Failed to copy " + name + " from " + fromFolder + " to " + toFolder);
+                return false;
             }
+            return true;
         }
 
         /// <summary>
@@ -626,9 +633,10 @@ namespace AgentConfig
 
                 // move previous logs as well
                 Logger("moving logs");
+                bool logsMoved = true;
                 if (System.IO.File.Exists(fromFolder + "\\log\\driveclient.log"))
                 {
-                    MoveSingleFile(fromFolder + "\\log", toFolder + "\\log", "driveclient.log", callback);
+                    logsMoved = MoveSingleFile(fromFolder + "\\log", toFolder + "\\log", "driveclient.log", callback);
                 }
                 // Only rollover files numbered .1 to .12 are moved. Higher-numbered files are
                 // removed with the log folder below.
@@ -637,7 +645,7 @@ namespace AgentConfig
                     string logFile = "driveclient.log." + i.ToString();
                     if (System.IO.File.Exists(fromFolder + "\\log\\" + logFile))
                     {
-                        MoveSingleFile(fromFolder + "\\log", toFolder + "\\log", logFile, callback);
+                        logsMoved &= MoveSingleFile(fromFolder + "\\log", toFolder + "\\log", logFile, callback);
                     }
                 }
 
@@ -661,11 +669,11 @@ namespace AgentConfig
                         System.IO.File.Delete(fromFolder + "\\bootstrap.json.bak");
                         callback("bootstrap.json.bak removed");
                     }
-                    if (System.IO.Directory.Exists(fromFolder + "\\log"))
+                    if (logsMoved && System.IO.Directory.Exists(fromFolder + "\\log"))
                     {
-                        // Recursive delete of the source log folder; anything not already moved is
-                        // lost. A failure in this block stops the remaining deletions but not the
-                        // method.
+                        // Recursive delete of the source log folder, only once every log above was
+                        // moved; a log that was not moved keeps the folder. A failure in this block
+                        // stops the remaining deletions but not the method.
                         System.IO.Directory.Delete(fromFolder + "\\log", true);
                         callback("log folder moved");
                     }
@@ -770,14 +778,13 @@ namespace AgentConfig
                     if (RunAndVerify("sc.exe", "query driveclient", "1  STOPPED", callback))
                     {
                         Logger("driveclient stop verified");
-                        break;
+                        return true;
                     }
                 }
             }
 
-            // Returns true whenever a stop was attempted, even if sc.exe failed or STOPPED was
-            // never seen within 2 seconds.
-            return true;
+            // A failed sc.exe stop, or no STOPPED within 2 seconds, returns false.
+            return false;
         }
 
         /// <summary>
@@ -1067,11 +1074,12 @@ namespace AgentConfig
             //Announce start of operation
             callback("STARTING " + command);
             callback("Using parameters: " + args);
+            Process p = null;
             try
             {
                 //Setup and execute operation
                 errstr = stdstr = "";
-                Process p = new Process();
+                p = new Process();
                 p.StartInfo.FileName = command;
                 // A null args value throws here and is handled by the catch as a start failure.
                 if (args.Length > 0)
@@ -1094,24 +1102,22 @@ namespace AgentConfig
                     callback("ERROR! COULD NOT START " + command);
                     return false;
                 }
-                // Output is read only after the process exits. A process that fills the stdout or
-                // stderr pipe buffer would block until this 120 s timeout. On timeout the code
-                // goes on to read output anyway.
+                // Both pipes are read while the process runs, so one that fills either pipe is not
+                // blocked. On timeout the process is killed, which ends both reads.
+                Task<string> errRead = isconsole ? p.StandardError.ReadToEndAsync() : null;
+                Task<string> stdRead = isconsole ? p.StandardOutput.ReadToEndAsync() : null;
                 if (!p.WaitForExit(120000))
                 {
                     callback("ERROR! TOOK LONGER THAN 2 MINUTES TO WAIT FOR " + command);
+                    p.Kill();
                 }
 
                 //Report IO
                 if (isconsole)
                 {
-                    System.IO.StreamReader strmErr = p.StandardError;
-                    System.IO.StreamReader strmStd = p.StandardOutput;
-                    // Reading stderr fully before stdout can block if the process is still writing
-                    // to stdout, for example after the timeout.
-                    errstr = strmErr.ReadToEnd();
+                    errstr = errRead.Result;
                     callback("ERROR TEXT: " + errstr);
-                    stdstr = strmStd.ReadToEnd();
+                    stdstr = stdRead.Result;
                     callback("STANDARD TEXT: " + stdstr);
                 }
 
@@ -1129,6 +1135,13 @@ namespace AgentConfig
                 callback("EXCEPTION! RunCommand " + errval);
                 callback("WARNING! RunCommand COULD NOT START " + command);
                 return false;
+            }
+            finally
+            {
+                if (p != null)
+                {
+                    p.Dispose();
+                }
             }
 
             //Announce success

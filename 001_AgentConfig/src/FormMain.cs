@@ -91,13 +91,19 @@ namespace AgentConfig
         }
 
         /// <summary>
-        /// Stops the agent, runs a move and restarts the agent if it had been running. A helper
-        /// that throws has already written its error to the move log.
+        /// Stops the agent, runs a move and restarts the agent if it had been running; an agent
+        /// that does not stop leaves everything unmoved. A helper that throws has already written
+        /// its error to the move log.
         /// </summary>
         private void RunMove(TextBox moveLog, Action<Action<string>> move)
         {
             Action<string> callback = line => moveLog.AppendText(line + Environment.NewLine);
-            bool wasRunning = ConfigActions.StopDriveclient(callback);
+            bool wasRunning = ConfigActions.RunAndVerify("sc.exe", "query driveclient", "4  RUNNING", callback);
+            if (wasRunning && !ConfigActions.StopDriveclient(callback))
+            {
+                callback("ERROR: driveclient did not stop; nothing was moved");
+                return;
+            }
             try
             {
                 move(callback);
