@@ -57,12 +57,13 @@ namespace Tests
         }
 
         [Fact]
-        public void DebugModeRegistersNoSecret()
+        public void DebugModeStillMasksTheSecret()
         {
             SeedAgentRegistry("Debug", "True");
+            int before = EventLogMessages().Count;
             Util.SetScrubValue("hunter42", null);
-            Assert.Empty(Util.mScrub);
-            Assert.Equal(new[] { "password hunter42" }, LogLines("password hunter42"));
+            Assert.Equal(new[] { "password h...2" }, LogLines("password hunter42"));
+            Assert.DoesNotContain(EventLogMessages().Skip(before), message => message.Contains("hunter42"));
         }
     }
 }

@@ -45,6 +45,8 @@ namespace Tests
 
         public static List<string> EventLogMessages()
         {
+            if (!EventLog.Exists("Application"))
+                return new List<string>();
             using (EventLog log = new EventLog("Application"))
             {
                 return log.Entries.Cast<EventLogEntry>().Select(entry => entry.Message).ToList();

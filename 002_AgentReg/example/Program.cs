@@ -4,7 +4,7 @@ namespace AgentReg
 {
     /// <summary>
     /// Example of the registration helpers: prints the debug switch, registers one secret and
-    /// logs a line that holds it, which the event log shows scrubbed unless debug is on.
+    /// logs a line that holds it, which the event log shows scrubbed.
     /// </summary>
     static class Program
     {

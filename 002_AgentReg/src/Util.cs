@@ -866,8 +866,9 @@ namespace AgentReg
 				// NullReferenceException, which the first catch turns into an event-log entry and
 				// a false result. An absent key is therefore logged on every call, not only on
 				// real faults.
-				RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Gallerel\CloudBackup", false);
-				object val = rk.GetValue("Debug");
+				object val;
+				using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Gallerel\CloudBackup", false))
+					val = rk.GetValue("Debug");
 				if (val != null)
 				{
 					string s = val.ToString();
@@ -913,12 +914,10 @@ namespace AgentReg
 		/// </summary>
 		public static void SetScrubValue(string key, string value)
 		{
-			// In debug mode nothing is registered, so later log lines show the raw key. This
-			// message also writes the key itself to the event log unmasked.
+			// Debug mode scrubs too, so that no key reaches the event log; this message names none.
 			if (IsDebug())
 			{
-				Log("Debug mode; not scrubbing: " + key);
-				return;
+				Log("Debug mode; scrubbing anyway");
 			}
 			// An empty key is never stored. Log passes every key to string.Replace, and Replace
 			// throws ArgumentException when the old value is empty, so one empty key would make
