@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using UpdateSvc;
 using Xunit;
 using static Tests.TestSupport;
@@ -80,20 +81,22 @@ namespace Tests
     }
 
     /// <summary>
-    /// A tiny managed installer that writes "installed" beside itself, once unsigned and once
-    /// signed by a certificate that matches an entry of UpdateAgent's constructor. Its test CA is
-    /// trusted only in the config home that the README test command sets (XDG_CONFIG_HOME).
+    /// A tiny managed installer that writes more than a pipe holds to its output, then "installed"
+    /// beside itself: unsigned, signed by a certificate that matches an entry of UpdateAgent's
+    /// constructor, and signed but altered. Its test CA is trusted only in the config home that
+    /// the README test command sets (XDG_CONFIG_HOME).
     /// </summary>
     public class Installers
     {
         public readonly string Unsigned;
         public readonly string Signed;
+        public readonly string Altered;
 
         public Installers()
         {
             string dir = NewFolder();
             File.WriteAllText(Path.Combine(dir, "installer.cs"),
-                "class Installer { static void Main() { System.IO.File.WriteAllText(" +
+                "class Installer { static void Main() { System.Console.Write(new string(' ', 70000)); System.IO.File.WriteAllText(" +
                 "System.Reflection.Assembly.GetEntryAssembly().Location + \".done\", \"installed\"); } }");
             Run(dir, "mcs", "-out:installer.exe installer.cs");
             Run(dir, "openssl", "req -x509 -newkey rsa:2048 -nodes -days 2 -keyout ca.key -out ca.crt " +
@@ -107,6 +110,10 @@ namespace Tests
             Run(dir, "cert-sync", "--user ca.crt");
             Unsigned = Path.Combine(dir, "installer.exe");
             Signed = Path.Combine(dir, "signed.exe");
+            byte[] altered = File.ReadAllBytes(Signed);
+            altered[0x50] ^= 1;
+            Altered = Path.Combine(dir, "altered.exe");
+            File.WriteAllBytes(Altered, altered);
         }
     }
 
@@ -144,21 +151,23 @@ namespace Tests
             Assert.Equal(DateTime.Today.AddDays(1).ToString(), AgentValue("Start"));
         }
 
-        [Fact]
-        public void PollRefusesAnUnsignedInstaller()
+        [Theory]
+        [InlineData(6, false)]
+        [InlineData(7, true)]
+        public void PollRefusesAnUnsignedOrAlteredInstaller(int build, bool altered)
         {
             int logged = EventLogMessages().Count;
             using (DownloadServer server = new DownloadServer())
             {
-                server.Put("version.txt", null, "7.1.6\n");
-                server.Put("win64/driveclient-setup-7.1.000006.exe", mInstallers.Unsigned);
+                server.Put("version.txt", null, "7.1." + build + "\n");
+                server.Put("win64/driveclient-setup-7.1.00000" + build + ".exe", altered ? mInstallers.Altered : mInstallers.Unsigned);
                 SeedSettings(server);
                 new UpdateAgent().PollForUpgrade();
                 Assert.Equal(2, server.Requests.Count);
             }
             Thread.Sleep(1500);
-            Assert.True(File.Exists(Path.Combine(mStaging, "driveclient-setup-7.1.000006.exe")));
-            Assert.False(File.Exists(Path.Combine(mStaging, "driveclient-setup-7.1.000006.exe.done")));
+            Assert.True(File.Exists(Path.Combine(mStaging, "driveclient-setup-7.1.00000" + build + ".exe")));
+            Assert.False(File.Exists(Path.Combine(mStaging, "driveclient-setup-7.1.00000" + build + ".exe.done")));
             Assert.Contains(EventLogMessages().Skip(logged), message => message.Contains("wrapper fails signature verification"));
         }
 
@@ -216,6 +225,20 @@ namespace Tests
         {
             CertStrings entry = new CertStrings("0C461B779772B112878C9A1B37F7B62F", "DigiCert Trusted G4 Code Signing", "Gallerel US, Inc.");
             Assert.Equal(expected, entry.Matches(serial, issuer, company));
+        }
+
+        [Fact]
+        public async Task RunCommandReadsLongOutputAndFailsACommandPastItsWait()
+        {
+            UpdateAgent agent = new UpdateAgent();
+            string err = "", std = "";
+            int code = -1;
+            Task<bool> longOutput = Task.Run(() => agent.RunCommand("sh", "-c \"head -c 70000 /dev/zero\"", true, 20000, ref err, ref std, ref code));
+            Assert.Same(longOutput, await Task.WhenAny(longOutput, Task.Delay(30000)));
+            Assert.True(await longOutput);
+            Assert.Equal(70000, std.Length);
+            Assert.Equal(0, code);
+            Assert.False(agent.RunCommand("sleep", "10", true, 500, ref err, ref std, ref code));
         }
 
         [Fact]

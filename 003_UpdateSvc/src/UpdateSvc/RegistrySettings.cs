@@ -100,10 +100,10 @@ namespace UpdateSvc
 
         public Boolean LoadRegistrySettings()
         {
+            RegistryKey key = null;
             try
             {
                 //HKEY_LOCAL_MACHINE\SOFTWARE\Gallerel
-                RegistryKey key;
                 // OpenSubKey returns null when the key is absent; the first GetRegistryValue call
                 // then throws NullReferenceException, which the handler below turns into defaults
                 // and a false result.
@@ -280,6 +280,11 @@ namespace UpdateSvc
                 mLog.Message("reg unknown: " + e);
                 Clear();
                 return false;
+            }
+            finally
+            {
+                if (null != key)
+                    key.Close();
             }
             return true;
         }

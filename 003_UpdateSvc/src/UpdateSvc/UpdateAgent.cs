@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Diagnostics;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
 
 namespace UpdateSvc
 {
@@ -277,11 +281,12 @@ namespace UpdateSvc
             mLog.Message("starting: " + command);
             mLog.Message("args: " + args);
 
+            Process myProcess = null;
             try
             {
                 errstr = stdstr = "";
 
-                Process myProcess = new Process();
+                myProcess = new Process();
                 myProcess.StartInfo.FileName = command;
 
                 if (args.Length > 0)
@@ -306,6 +311,10 @@ namespace UpdateSvc
                     return false;
                 }
 
+                // Both pipes are read while the command runs, so that one it fills cannot block it.
+                var errRead = isconsole ? myProcess.StandardError.ReadToEndAsync() : null;
+                var outRead = isconsole ? myProcess.StandardOutput.ReadToEndAsync() : null;
+
                 if (waitTime > 0)
                 {
                     if (myProcess.WaitForExit(waitTime))
@@ -315,6 +324,8 @@ namespace UpdateSvc
                     else
                     {
                         mLog.Error("timed out --> took longer than " + waitTime.ToString() + " milliseconds: " + command + " " + args);
+                        myProcess.Kill();
+                        return false;
                     }
                 }
                 else
@@ -325,11 +336,9 @@ namespace UpdateSvc
 
                 if (isconsole)
                 {
-                    StreamReader errStrReader = myProcess.StandardError;
-                    StreamReader outStrReader = myProcess.StandardOutput;
-                    errstr = errStrReader.ReadToEnd();
+                    errstr = errRead.Result;
                     mLog.Message("STANDARD ERROR TEXT: " + errstr);
-                    stdstr = outStrReader.ReadToEnd();
+                    stdstr = outRead.Result;
                     mLog.Message("STANDARD OUTPUT TEXT: " + stdstr);
                 }
             }
@@ -338,6 +347,11 @@ namespace UpdateSvc
                 mLog.Exception("RunCommand: " + e);
                 mLog.Error("could not start: " + command + " " + args);
                 return false;
+            }
+            finally
+            {
+                if (null != myProcess)
+                    myProcess.Dispose();
             }
 
             mLog.Message("done with: " + command);
@@ -377,7 +391,7 @@ namespace UpdateSvc
                 foreach (var certString in mCertStrings)
                 {
                     if (certString.Matches(serial, issuer, company))
-                        return x509cert2.Verify();
+                        return x509cert2.Verify() && SignatureMatchesFile(fileName, x509cert2);
                 }
 
                 mLog.Error("creds not found >> serial: " + serial + " issuer: " + issuer + " company: " + company);
@@ -389,6 +403,35 @@ namespace UpdateSvc
                 mLog.Exception("could not extract cert from file: " + fileName + " (" + sysE + ")");
             }
             return false;
+        }
+
+        // The certificate alone does not vouch for the file: its signature must hold, be made by
+        // that certificate, and sign the Authenticode hash of this file's own bytes, which are all
+        // but the checksum, the certificate table entry and the certificate table itself.
+        public bool SignatureMatchesFile(string fileName, X509Certificate2 certificate)
+        {
+            var file = File.ReadAllBytes(fileName);
+            var optionalHeader = BitConverter.ToInt32(file, 0x3C) + 24;
+            var checksum = optionalHeader + 64;
+            var certEntry = optionalHeader + (0x20B == BitConverter.ToUInt16(file, optionalHeader) ? 144 : 128);
+            var certTable = BitConverter.ToInt32(file, certEntry);
+            var certTableEnd = certTable + BitConverter.ToInt32(file, certEntry + 4);
+
+            var signature = new SignedCms();
+            signature.Decode(file.Skip(certTable + 8).Take(BitConverter.ToInt32(file, certTable) - 8).ToArray());
+            signature.CheckSignature(true);
+            var signer = signature.SignerInfos[0];
+            if (signer.Certificate.Thumbprint != certificate.Thumbprint)
+                return false;
+
+            var hash = HashAlgorithm.Create(signer.DigestAlgorithm.FriendlyName);
+            hash.TransformBlock(file, 0, checksum, null, 0);
+            hash.TransformBlock(file, checksum + 4, certEntry - checksum - 4, null, 0);
+            hash.TransformBlock(file, certEntry + 8, certTable - certEntry - 8, null, 0);
+            hash.TransformFinalBlock(file, certTableEnd, file.Length - certTableEnd);
+            // The signed content ends with the digest that the signer computed over the file.
+            var content = signature.ContentInfo.Content;
+            return content.Skip(content.Length - hash.Hash.Length).SequenceEqual(hash.Hash);
         }
 
         public void SelfUpdate()
@@ -425,9 +468,11 @@ namespace UpdateSvc
 
                     ProcessStartInfo installProcessInfo = new ProcessStartInfo();
                     installProcessInfo.CreateNoWindow = true;
-                    installProcessInfo.RedirectStandardError = true;
+                    // Output is not redirected: nothing reads it, and a full pipe would block the
+                    // installer.
+                    installProcessInfo.RedirectStandardError = false;
                     installProcessInfo.RedirectStandardInput = true;
-                    installProcessInfo.RedirectStandardOutput = true;
+                    installProcessInfo.RedirectStandardOutput = false;
                     installProcessInfo.UseShellExecute = false;
                     installProcessInfo.ErrorDialog = false;
                     installProcessInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -446,6 +491,8 @@ namespace UpdateSvc
                     {
                         mLog.Error("install failed to start: " + installProcessInfo.FileName);
                     }
+                    // Releases this handle and the input pipe; the installer runs on.
+                    installProcess.Dispose();
                 }
             }
             catch (System.Exception e)

@@ -40,6 +40,7 @@ namespace UpdateSvc
 
         protected override void OnStop()
         {
+            mTimer.Dispose();
         }
 
         public static void OnPollForUpgrade(object source, ElapsedEventArgs e)
