@@ -1,7 +1,4 @@
-using System;
-using System.ComponentModel;
 using System.Windows.Forms;
-using AgentConfig;
 
 namespace AgentConfig
 {
