@@ -55,18 +55,18 @@ namespace AgentConfig
                 mTempFolder = Environment.GetEnvironmentVariable("TEMP");
             }
 
-            bool gate_entry = false;
+            bool lockTaken = false;
             try
             {
                 // The empty array is used only as a lock object, so concurrent callers append
                 // whole lines one at a time. The ref flag lets the finally block release the lock
                 // only if it was actually taken.
-                System.Threading.Monitor.Enter(mLoggerAccess, ref gate_entry);
+                System.Threading.Monitor.Enter(mLoggerAccess, ref lockTaken);
                 File.AppendAllText(mTempFolder + "\\AgentConfig.log", time + func + message + Environment.NewLine);
             }
             finally
             {
-                if (gate_entry)
+                if (lockTaken)
                 {
                     System.Threading.Monitor.Exit(mLoggerAccess);
                 }
@@ -974,7 +974,7 @@ namespace AgentConfig
             // Reads and writes log4cxx.xml in the registry CacheFolder, using the default folder
             // when the value is absent. A temporary log4j.dtd is created before load and always
             // deleted in finally.
-            string cacheFolder = GetAgentRegistryString("CacheFolder", "C:\\ProgramData\\Driveclient");
+            string cacheFolder = GetAgentRegistryString("CacheFolder", mDefaultCacheFolder);
             try
             {
                 System.IO.File.Create(cacheFolder + "\\log4j.dtd").Close();
@@ -1008,7 +1008,7 @@ namespace AgentConfig
         /// <param name="maxLogs">Sets, as an in parameter, the max number of log file rollovers.</param>
         public static void SaveLogSettings(string logLevel, string logSize, string maxLogs)
         {
-            string cacheFolder = GetAgentRegistryString("CacheFolder", "C:\\ProgramData\\Driveclient");
+            string cacheFolder = GetAgentRegistryString("CacheFolder", mDefaultCacheFolder);
             try
             {
                 System.IO.File.Create(cacheFolder + "\\log4j.dtd").Close();
@@ -1017,8 +1017,7 @@ namespace AgentConfig
                 doc.Load(cacheFolder + "\\log4cxx.xml");
                 // Adds "MB" only when absent, e.g. "100" becomes "100MB" and "100MB" stays as is.
                 // A null logSize throws here.
-                if (0 <= logSize.IndexOf("MB")) {}
-                else
+                if (logSize.IndexOf("MB") < 0)
                 {
                     logSize = logSize + "MB";
                 }
