@@ -887,22 +887,22 @@ namespace AgentReg
 				// without writing a log entry.
 				return false;
 			}
-			catch (NullReferenceException ex1)
-			{ ex = "Null reg reference: " + ex1; }
-			catch (ArgumentNullException ex2)
-			{ ex = "Argument reg null: " + ex2; }
-			catch (ObjectDisposedException ex3)
-			{ ex = "Object reg disposed: " + ex3; }
-			catch (System.Security.SecurityException ex4)
-			{ ex = "System reg security: " + ex4; }
-			catch (System.IO.IOException ex5)
-			{ ex = "I/O reg: " + ex5; }
-			catch (UnauthorizedAccessException ex6)
-			{ ex = "Unauthorized reg access: " + ex6; }
-			catch (FormatException ex7)
-			{ ex = "format reg: " + ex7; }
-			catch (Exception ex8)
-			{ ex = "reg unknown: " + ex8; }
+			catch (NullReferenceException errval)
+			{ ex = "Null reg reference: " + errval; }
+			catch (ArgumentNullException errval)
+			{ ex = "Argument reg null: " + errval; }
+			catch (ObjectDisposedException errval)
+			{ ex = "Object reg disposed: " + errval; }
+			catch (System.Security.SecurityException errval)
+			{ ex = "System reg security: " + errval; }
+			catch (System.IO.IOException errval)
+			{ ex = "I/O reg: " + errval; }
+			catch (UnauthorizedAccessException errval)
+			{ ex = "Unauthorized reg access: " + errval; }
+			catch (FormatException errval)
+			{ ex = "format reg: " + errval; }
+			catch (Exception errval)
+			{ ex = "reg unknown: " + errval; }
 			// This is reached only after an exception. The entry holds the full exception text,
 			// including its stack trace.
 			EventLog.WriteEntry("Driveclient Registration", ex);
@@ -960,12 +960,10 @@ namespace AgentReg
 			// key may be only partly masked depending on which runs first.
 			foreach (KeyValuePair<string, string> kvp in mScrub)
 			{
-				string key = kvp.Key;
-				string val = kvp.Value;
 				// The match is ordinal and case-sensitive, so only exact occurrences of a key are
 				// replaced. A null message throws NullReferenceException here before anything is
 				// written.
-				message = message.Replace(key, val);
+				message = message.Replace(kvp.Key, kvp.Value);
 			}
 			// Every message goes to the Application log under the same source name that IsDebug
 			// uses. Writing under a source that is not yet registered needs rights to create it.
