@@ -46,12 +46,10 @@ namespace UpdateSvc
         {
             foreach (KeyValuePair<String, String> entry in mScrub)
             {
-                var key = entry.Key;
-                var val = entry.Value;
-                message = message.Replace(key, val);
+                message = message.Replace(entry.Key, entry.Value);
             }
 
-                EventLog.WriteEntry(mApp, message + Environment.StackTrace);
+            EventLog.WriteEntry(mApp, message + Environment.StackTrace);
         }
 
         public void Message(String message)

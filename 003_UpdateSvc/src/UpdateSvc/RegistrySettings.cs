@@ -152,7 +152,7 @@ namespace UpdateSvc
                 // Installation folder
                 String sInstallFolder = GetRegistryValue(key, "Folder");
                 if (false == String.IsNullOrEmpty(sInstallFolder))
-                    mInstallFolder = sInstallFolder.ToString().Trim();
+                    mInstallFolder = sInstallFolder.Trim();
                 else
                     mLog.Error("could not get install folder information.");
 

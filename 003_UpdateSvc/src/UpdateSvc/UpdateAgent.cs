@@ -366,9 +366,9 @@ namespace UpdateSvc
                 X509Certificate x509cert = X509Certificate.CreateFromSignedFile(fileName);
                 X509Certificate2 x509cert2 = new X509Certificate2(x509cert);
                 mLog.Info("Not before: " + x509cert2.NotBefore.ToString() + " Not after: " + x509cert2.NotAfter.ToString());
-                mLog.Info("Serial: " + x509cert2.SerialNumber.ToString() +
-                      " Issuer: " + x509cert2.Issuer.ToString() +
-                      " Company: " + x509cert2.Subject.ToString());
+                mLog.Info("Serial: " + x509cert2.SerialNumber +
+                      " Issuer: " + x509cert2.Issuer +
+                      " Company: " + x509cert2.Subject);
 
                 if (DateTime.Now > x509cert2.NotAfter)
                 {
@@ -505,45 +505,45 @@ namespace UpdateSvc
         {
             var lookup = new Dictionary<int, string>();
             lookup[0] = "SUCCESS!";
-            lookup[(int)0x641] = "The Windows Installer service could not be accessed. Contact your support personnel to verify that the Windows Installer service is properly registered.";
-            lookup[(int)0x642] = "User cancel installation.";
-            lookup[(int)0x643] = "Fatal error during installation.";
-            lookup[(int)0x644] = "Installation suspended, incomplete.";
-            lookup[(int)0x645] = "This action is only valid for products that are currently installed.";
-            lookup[(int)0x646] = "Feature ID not registered.";
-            lookup[(int)0x647] = "Component ID not registered.";
-            lookup[(int)0x648] = "Unknown property.";
-            lookup[(int)0x649] = "Handle is in an invalid state.";
-            lookup[(int)0x64a] = "The configuration data for this product is corrupt. Contact your support personnel.";
-            lookup[(int)0x64b] = "Component qualifier not present.";
-            lookup[(int)0x64c] = "The installation source for this product is not available. Verify that the source exists and that you can access it.";
-            lookup[(int)0x64d] = "This installation package cannot be installed by the Windows Installer service. You must install a Windows service pack that contains a newer version of the Windows Installer service.";
-            lookup[(int)0x64e] = "Product is un-installed.";
-            lookup[(int)0x64f] = "SQL query syntax invalid or unsupported.";
-            lookup[(int)0x650] = "Record field does not exist.";
-            lookup[(int)0x652] = "Another installation is already in progress. Complete that installation before proceeding with this install.";
-            lookup[(int)0x653] = "This installation package could not be opened. Verify that the package exists and that you can access it, or contact the application vendor to verify that this is a valid Windows Installer package.";
-            lookup[(int)0x654] = "This installation package could not be opened. Contact the application vendor to verify that this is a valid Windows Installer package.";
-            lookup[(int)0x655] = "There was an error starting the Windows Installer service user interface. Contact your support personnel.";
-            lookup[(int)0x656] = "Error opening installation log file. Verify that the specified log file location exists and is writable.";
-            lookup[(int)0x657] = "This language of this installation package is not supported by your system.";
-            lookup[(int)0x659] = "This installation is forbidden by system policy. Contact your system administrator.";
-            lookup[(int)0x65a] = "Function could not be executed.";
-            lookup[(int)0x65b] = "Function failed during execution.";
-            lookup[(int)0x65c] = "Invalid or unknown table specified.";
-            lookup[(int)0x65d] = "Data supplied is of wrong type.";
-            lookup[(int)0x65e] = "Data of this type is not supported.";
-            lookup[(int)0x65f] = "The Windows Installer service failed to start. Contact your support personnel.";
-            lookup[(int)0x660] = "The temp folder is either full or inaccessible. Verify that the temp folder exists and that you can write to it.";
-            lookup[(int)0x661] = "This installation package is not supported on this platform. Contact your application vendor.";
-            lookup[(int)0x662] = "Component not used on this machine.";
-            lookup[(int)0x658] = "Error applying transforms. Verify that the specified transform paths are valid.";
-            lookup[(int)0x663] = "This patch package could not be opened. Verify that the patch package exists and that you can access it, or contact the application vendor to verify that this is a valid Windows Installer patch package.";
-            lookup[(int)0x664] = "This patch package could not be opened. Contact the application vendor to verify that this is a valid Windows Installer patch package.";
-            lookup[(int)0x665] = "This patch package cannot be processed by the Windows Installer service. You must install a Windows service pack that contains a newer version of the Windows Installer service.";
-            lookup[(int)0x666] = "Another version of this product is already installed. Installation of this version cannot continue. To configure or remove the existing version of this product, use Add/Remove Programs on the Control Panel.";
-            lookup[(int)0x667] = "Invalid command line argument. Consult the Windows Installer SDK for detailed command line help.";
-            lookup[(int)0xBC2] = "A restart is required to complete the install. This does not include installs where the ForceReboot action is run. Note that this error will not be available until future version of the installer.";
+            lookup[0x641] = "The Windows Installer service could not be accessed. Contact your support personnel to verify that the Windows Installer service is properly registered.";
+            lookup[0x642] = "User cancel installation.";
+            lookup[0x643] = "Fatal error during installation.";
+            lookup[0x644] = "Installation suspended, incomplete.";
+            lookup[0x645] = "This action is only valid for products that are currently installed.";
+            lookup[0x646] = "Feature ID not registered.";
+            lookup[0x647] = "Component ID not registered.";
+            lookup[0x648] = "Unknown property.";
+            lookup[0x649] = "Handle is in an invalid state.";
+            lookup[0x64a] = "The configuration data for this product is corrupt. Contact your support personnel.";
+            lookup[0x64b] = "Component qualifier not present.";
+            lookup[0x64c] = "The installation source for this product is not available. Verify that the source exists and that you can access it.";
+            lookup[0x64d] = "This installation package cannot be installed by the Windows Installer service. You must install a Windows service pack that contains a newer version of the Windows Installer service.";
+            lookup[0x64e] = "Product is un-installed.";
+            lookup[0x64f] = "SQL query syntax invalid or unsupported.";
+            lookup[0x650] = "Record field does not exist.";
+            lookup[0x652] = "Another installation is already in progress. Complete that installation before proceeding with this install.";
+            lookup[0x653] = "This installation package could not be opened. Verify that the package exists and that you can access it, or contact the application vendor to verify that this is a valid Windows Installer package.";
+            lookup[0x654] = "This installation package could not be opened. Contact the application vendor to verify that this is a valid Windows Installer package.";
+            lookup[0x655] = "There was an error starting the Windows Installer service user interface. Contact your support personnel.";
+            lookup[0x656] = "Error opening installation log file. Verify that the specified log file location exists and is writable.";
+            lookup[0x657] = "This language of this installation package is not supported by your system.";
+            lookup[0x659] = "This installation is forbidden by system policy. Contact your system administrator.";
+            lookup[0x65a] = "Function could not be executed.";
+            lookup[0x65b] = "Function failed during execution.";
+            lookup[0x65c] = "Invalid or unknown table specified.";
+            lookup[0x65d] = "Data supplied is of wrong type.";
+            lookup[0x65e] = "Data of this type is not supported.";
+            lookup[0x65f] = "The Windows Installer service failed to start. Contact your support personnel.";
+            lookup[0x660] = "The temp folder is either full or inaccessible. Verify that the temp folder exists and that you can write to it.";
+            lookup[0x661] = "This installation package is not supported on this platform. Contact your application vendor.";
+            lookup[0x662] = "Component not used on this machine.";
+            lookup[0x658] = "Error applying transforms. Verify that the specified transform paths are valid.";
+            lookup[0x663] = "This patch package could not be opened. Verify that the patch package exists and that you can access it, or contact the application vendor to verify that this is a valid Windows Installer patch package.";
+            lookup[0x664] = "This patch package could not be opened. Contact the application vendor to verify that this is a valid Windows Installer patch package.";
+            lookup[0x665] = "This patch package cannot be processed by the Windows Installer service. You must install a Windows service pack that contains a newer version of the Windows Installer service.";
+            lookup[0x666] = "Another version of this product is already installed. Installation of this version cannot continue. To configure or remove the existing version of this product, use Add/Remove Programs on the Control Panel.";
+            lookup[0x667] = "Invalid command line argument. Consult the Windows Installer SDK for detailed command line help.";
+            lookup[0xBC2] = "A restart is required to complete the install. This does not include installs where the ForceReboot action is run. Note that this error will not be available until future version of the installer.";
 
             return lookup.ContainsKey(code) ? lookup[code] : "unknown error code: " + code;
         }
